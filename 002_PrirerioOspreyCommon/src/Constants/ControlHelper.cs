@@ -1,0 +1,33 @@
+namespace Prirerio.Osprey.Common.Constants 
+{
+	using System.Collections;
+	using System.Collections.Generic;
+	using System.Web;
+	using System.Web.UI.WebControls;
+
+	public sealed class ControlHelper
+	{
+		public const string EmptyItem = "";
+		public const string ChooseItem = "Please choose a value";
+
+		public static void FillDropDownList( ListControl control, IDictionary dataSource, bool chooseItem, string selectByValue )
+		{
+			// Each dictionary entry shows its Key as the text and uses its Value as the item
+			// value.
+			control.DataSource = dataSource;
+			control.DataTextField = "Key";
+			control.DataValueField = "Value";
+			control.DataBind();
+			if ( chooseItem ) 
+			{
+				control.Items.Insert( 0, new ListItem( ChooseItem , EmptyItem ) );
+			}
+			if ( selectByValue != null ) 
+			{
+				// selectByValue must match an item's value, or FindByValue returns null and this
+				// line throws.
+				control.Items.FindByValue( selectByValue ).Selected = true;
+			}
+		}
+	}
+}
