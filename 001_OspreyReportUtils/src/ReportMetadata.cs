@@ -3,11 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Reflection.Emit;
 
-using DevExpress.Data.Filtering.Exceptions;
 using DevExpress.XtraReports;
 using DevExpress.XtraReports.Serialization;
 using DevExpress.XtraReports.UI;
-using DevExpress.XtraReports.Native;
 
 namespace OspreyReportUtils
 {
