@@ -158,13 +158,14 @@ namespace ReportDesigner
             if (storageForm.ShowDialog() == DialogResult.OK)
             {
                 string newUrl = storageForm.txtReportName.Text;
-                // Empty names and names already in the list are rejected. The report is then not
-                // stored, and an empty string is returned.
-                if (!string.IsNullOrEmpty(newUrl) && !storageForm.lstReports.Items.Contains(newUrl))
+                // Empty names and names already stored are rejected. The report is then not stored,
+                // and an empty string is returned. A stored report's url is its new Id, as FindRow
+                // and GetNewUrl expect.
+                if (!string.IsNullOrEmpty(newUrl) && ReportStorage.Select(string.Format("Name = '{0}'", newUrl.Replace("'", "''"))).Length == 0)
                 {
                     SetData(report, newUrl);
                     TypeDescriptor.GetProperties(typeof(XtraReport))["DisplayName"].SetValue(report, newUrl);
-                    return newUrl;
+                    return report.Extensions["StorageID"];
                 }
                 else
                     MessageBox.Show("Incorrect report name", "Error", MessageBoxButtons.OKCancel, MessageBoxIcon.Error);

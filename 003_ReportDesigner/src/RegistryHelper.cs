@@ -169,10 +169,10 @@ namespace ReportDesigner
             //try the delete, log any errors
             try
             {
-                RegistryKey openKey = _baseRegistryKey.OpenSubKey(_subKey);
+                RegistryKey openKey = _baseRegistryKey.OpenSubKey(_subKey, true);
                 if (openKey != null)
                 {
-                    openKey.DeleteValue(keyName);
+                    openKey.DeleteValue(keyName.ToUpper());
 
                     openKey.Close();
                 }

@@ -226,3 +226,59 @@ $$;
 CREATE FUNCTION GetDomainKeyValue(domainID varchar, applicationKey varchar) RETURNS SETOF varchar LANGUAGE sql STABLE AS $$
     SELECT key_value FROM domain_settings WHERE domain_id ILIKE domainID AND application_key ILIKE applicationKey
 $$;
+
+-- The report service's stored reports: layouts written by saving XReportOsprey reports (with their
+-- metadata) through stubs/DevExpress; each keeps its Id as its StorageID.
+INSERT INTO reports (id, name, layout) VALUES
+('6f1a2b3c-0001-4000-8000-000000000001', 'Client list', convert_to('<?xml version="1.0" encoding="utf-8"?>
+<XtraReport Type="OspreyReportUtils.XReportOsprey" DisplayName="Client list">
+  <Bands>
+    <Band Type="DevExpress.XtraReports.UI.DetailBand" HeightF="100" />
+    <Band Type="DevExpress.XtraReports.UI.TopMarginBand" HeightF="100" />
+    <Band Type="DevExpress.XtraReports.UI.BottomMarginBand" HeightF="100" />
+  </Bands>
+  <Parameters>
+    <Parameter Name="Branch" Type="System.String, mscorlib, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089" Value="LON" />
+  </Parameters>
+  <Extensions>
+    <Extension Key="StorageID" Value="6f1a2b3c-0001-4000-8000-000000000001" />
+  </Extensions>
+  <Properties>
+    <ReportMetadata Name="Client list" EntityName="client" EntityType="Table" Filtering="" />
+  </Properties>
+</XtraReport>', 'UTF8')),
+('6f1a2b3c-0002-4000-8000-000000000002', 'Matters by client', convert_to('<?xml version="1.0" encoding="utf-8"?>
+<XtraReport Type="OspreyReportUtils.XReportOsprey" DisplayName="Matters by client">
+  <Bands>
+    <Band Type="DevExpress.XtraReports.UI.DetailBand" HeightF="100" />
+    <Band Type="DevExpress.XtraReports.UI.TopMarginBand" HeightF="100" />
+    <Band Type="DevExpress.XtraReports.UI.BottomMarginBand" HeightF="100" />
+  </Bands>
+  <Parameters>
+    <Parameter Name="clientno" Type="System.String, mscorlib, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089" Value="C001" />
+  </Parameters>
+  <Extensions>
+    <Extension Key="StorageID" Value="6f1a2b3c-0002-4000-8000-000000000002" />
+  </Extensions>
+  <Properties>
+    <ReportMetadata Name="Matters by client" EntityName="matters_for_client" EntityType="StoredProcedure" Filtering="" />
+  </Properties>
+</XtraReport>', 'UTF8')),
+('6f1a2b3c-0003-4000-8000-000000000003', 'Fee earner matters', convert_to('<?xml version="1.0" encoding="utf-8"?>
+<XtraReport Type="OspreyReportUtils.XReportOsprey" DisplayName="Fee earner matters">
+  <Bands>
+    <Band Type="DevExpress.XtraReports.UI.DetailBand" HeightF="100" />
+    <Band Type="DevExpress.XtraReports.UI.TopMarginBand" HeightF="100" />
+    <Band Type="DevExpress.XtraReports.UI.BottomMarginBand" HeightF="100" />
+  </Bands>
+  <Parameters>
+    <Parameter Name="FeeEarner" Type="OspreyReportUtils.FeeEarnerLookUp, OspreyReportUtils, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null" />
+  </Parameters>
+  <Extensions>
+    <Extension Key="StorageID" Value="6f1a2b3c-0003-4000-8000-000000000003" />
+    <Extension Key="ReportDesignExtension" Value="LookupReportExtension" />
+  </Extensions>
+  <Properties>
+    <ReportMetadata Name="Fee earner matters" EntityName="client_matters" EntityType="View" Filtering="value &gt; 1000" />
+  </Properties>
+</XtraReport>', 'UTF8'));

@@ -10,6 +10,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using DevExpress.XtraReports.Extensions;
 using DevExpress.XtraReports.Parameters;
 using DevExpress.XtraReports.Serialization;
 
@@ -17,13 +18,28 @@ namespace DevExpress.XtraReports.UI
 {
     public abstract class Band : Component
     {
+        readonly List<XRSubreport> controls = new List<XRSubreport>();
+
         public float HeightF { get; set; }
+
+        /// <summary>The subreports placed on the band.</summary>
+        public List<XRSubreport> Controls
+        {
+            get { return controls; }
+        }
 
         public int Height
         {
             get { return (int)Math.Round(HeightF); }
             set { HeightF = value; }
         }
+    }
+
+    /// <summary>A report shown inside another; RootReport is the report whose band holds it.</summary>
+    public class XRSubreport : Component
+    {
+        public XtraReport RootReport { get; set; }
+        public string ReportSourceUrl { get; set; }
     }
 
     public class DetailBand : Band {}
@@ -73,7 +89,8 @@ namespace DevExpress.XtraReports.UI
                 root.SetAttributeValue("DisplayName", DisplayName);
             root.Add(new XElement("Bands", bands.Select(band => new XElement("Band",
                 new XAttribute("Type", band.GetType().FullName),
-                new XAttribute("HeightF", band.HeightF.ToString(CultureInfo.InvariantCulture))))));
+                new XAttribute("HeightF", band.HeightF.ToString(CultureInfo.InvariantCulture)),
+                band.Controls.Select(subreport => new XElement("Subreport", new XAttribute("ReportSourceUrl", subreport.ReportSourceUrl ?? "")))))));
             root.Add(new XElement("Parameters", parameters.Select(parameter => new XElement("Parameter",
                 new XAttribute("Name", parameter.Name ?? ""),
                 new XAttribute("Type", parameter.Type.AssemblyQualifiedName),
@@ -95,6 +112,8 @@ namespace DevExpress.XtraReports.UI
             {
                 Band band = (Band)Activator.CreateInstance(typeof(Band).Assembly.GetType((string)element.Attribute("Type")));
                 band.HeightF = float.Parse((string)element.Attribute("HeightF"), CultureInfo.InvariantCulture);
+                foreach (XElement subreport in element.Elements("Subreport"))
+                    band.Controls.Add(new XRSubreport { RootReport = this, ReportSourceUrl = (string)subreport.Attribute("ReportSourceUrl") });
                 bands.Add(band);
             }
             extensions.Clear();
@@ -111,13 +130,20 @@ namespace DevExpress.XtraReports.UI
             DeserializeProperties(new XRSerializer(root.Element("Properties")));
         }
 
+        /// <summary>A value of a type that the associated design extension serializes goes through it.</summary>
         string SerializeParameterValue(Parameter parameter)
         {
+            ReportDesignExtension extension = ReportDesignExtension.GetExtension(this);
+            if (extension != null && extension.Serializes(parameter.Type))
+                return extension.Serialize(parameter.Value, this);
             return TypeDescriptor.GetConverter(parameter.Type).ConvertToInvariantString(parameter.Value);
         }
 
         object DeserializeParameterValue(string value, Type type)
         {
+            ReportDesignExtension extension = ReportDesignExtension.GetExtension(this);
+            if (extension != null && extension.Serializes(type))
+                return extension.Deserialize(value, type, this);
             return TypeDescriptor.GetConverter(type).ConvertFromInvariantString(value);
         }
 
@@ -160,10 +186,30 @@ namespace DevExpress.XtraReports.UI
         {
             if (parameters.Count > 0)
             {
-                ParametersRequestEventArgs e = new ParametersRequestEventArgs(parameters.ToArray());
-                OnParametersRequestBeforeShow(e);
-                OnParametersRequestSubmit(e);
+                RequestParameters();
+                SubmitParameters();
             }
+            else
+                OnBeforePrint(new PrintEventArgs());
+        }
+
+        /// <summary>The preview asks for the parameters' values.</summary>
+        internal void RequestParameters()
+        {
+            OnParametersRequestBeforeShow(new ParametersRequestEventArgs(parameters.ToArray()));
+        }
+
+        /// <summary>A value typed into the preview's parameter box.</summary>
+        internal void ChangeParameter(Parameter parameter, object value)
+        {
+            parameter.Value = value;
+            OnParametersRequestValueChanged(new ParametersRequestValueChangedEventArgs(parameter));
+        }
+
+        /// <summary>The preview's Submit: the values are taken and the document is printed.</summary>
+        internal void SubmitParameters()
+        {
+            OnParametersRequestSubmit(new ParametersRequestEventArgs(parameters.ToArray()));
             OnBeforePrint(new PrintEventArgs());
         }
 
