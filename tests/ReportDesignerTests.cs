@@ -36,15 +36,16 @@ namespace Osprey.Tests
 
         class Wizard
         {
-            public ReportWizard Form = new ReportWizard();
+            public ReportWizard Form;
             public WizardControl Control;
             public TreeView Tree;
             public ListView Selected;
             public SimpleButton Add, Remove;
 
-            /// <summary>Opens the wizard and goes on to the database objects page.</summary>
-            public Wizard()
+            /// <summary>Opens a new wizard, or takes one that is open, and goes on to the database objects page.</summary>
+            public Wizard(ReportWizard open = null)
             {
+                Form = open ?? new ReportWizard();
                 Form.Show();
                 Control = Ui.Find<WizardControl>(Form, "ReportWizardControl");
                 Control.NextButton.PerformClick();
@@ -258,6 +259,86 @@ namespace Osprey.Tests
                 XReportOsprey loaded = Load(layout.ToArray());
                 Assert.Equal(typeof(FeeEarnerLookUp), loaded.Parameters["FeeEarner"].Type);
                 Assert.Null(loaded.Parameters["FeeEarner"].Value);
+            });
+        }
+
+        [Fact]
+        public void TheStartRunsTheWizardThenTheDesignerThatSavesAndOpensThroughTheProjectsExtensions()
+        {
+            string name = "Start " + Guid.NewGuid().ToString("N");
+            Ui.Run(() =>
+            {
+                Ui.WhenShown<ReportWizard>(form =>
+                {
+                    Wizard wizard = new Wizard(form);
+                    wizard.Choose("Views", "client_matters");
+                    wizard.Control.NextButton.PerformClick();
+                    wizard.Control.FinishButton.PerformClick();
+                });
+                Ui.WhenShown<ReportDesignerForm>(designer =>
+                {
+                    Assert.IsType<DataSetReportStorage>(ReportStorageExtension.RegisteredExtension);
+                    Assert.IsType<LookupReportExtension>(ReportDesignExtension.GetExtension(designer.Report));
+                    Assert.Contains("EntityName: client_matters", designer.Description.Text);
+                    designer.ParameterName.Text = "Branch";
+                    designer.ParameterType.SelectedIndex = 8;
+                    designer.AddParameterButton.PerformClick();
+
+                    Ui.WhenShown<StorageEditorForm>(form =>
+                    {
+                        Assert.Equal(string.Format(Constants.NewReportPatternName, 1), form.txtReportName.Text);
+                        form.txtReportName.Text = name;
+                        form.btnOK.PerformClick();
+                    });
+                    designer.SaveItem.PerformClick();
+                    string url = designer.Url;
+                    designer.SaveItem.PerformClick();
+                    Assert.Equal(url, designer.Url);
+
+                    Ui.WhenShown<StorageEditorForm>(form =>
+                    {
+                        form.lstReports.SelectedItem = form.lstReports.Items.Cast<string>().Single(entry => entry.StartsWith(name + "("));
+                        form.btnOK.PerformClick();
+                    });
+                    designer.OpenItem.PerformClick();
+                    XReportOsprey opened = Assert.IsType<XReportOsprey>(designer.Report);
+                    Assert.Equal(url, designer.Url);
+                    Assert.Equal("client_matters", opened.ReportMetadata.EntityName);
+                    Assert.Equal(DatabaseObjectType.View, opened.ReportMetadata.EntityType);
+                    Assert.Equal(typeof(BranchLookUp), opened.Parameters["Branch"].Type);
+                    Assert.Contains("Branch (Branch) = (null)", designer.Description.Text);
+                    designer.Close();
+                });
+                typeof(WSProxySingleton).Assembly.EntryPoint.Invoke(null, new object[] { new[] { Ui.ServiceAddress } });
+            });
+        }
+
+        [Fact]
+        public void PreviewRaisesTheEventsOnACopyToTheReportsSubscribers()
+        {
+            Ui.Run(() =>
+            {
+                XReportOsprey report = new XReportOsprey(true);
+                report.Parameters.Add(new DevExpress.XtraReports.Parameters.Parameter { Name = "From", Type = typeof(int), Value = 1 });
+                List<string> raised = new List<string>();
+                report.ParametersRequestBeforeShow += (s, e) => raised.Add("BeforeShow " + (s != report));
+                report.ParametersRequestValueChanged += (s, e) => raised.Add("ValueChanged " + e.ChangedParameter.Value);
+                report.ParametersRequestSubmit += (s, e) => raised.Add("Submit " + (s != report));
+                report.BeforePrint += (s, e) => raised.Add("BeforePrint " + (s != report));
+                ReportDesignerForm designer = new ReportDesignerForm(report, Constants.NewReportPatternName);
+                designer.Show();
+                string page = null;
+                Ui.WhenShown<PrintPreviewForm>(preview =>
+                {
+                    preview.ParameterBoxes["From"].Text = "5";
+                    preview.SubmitButton.PerformClick();
+                    page = preview.Page.Text;
+                    preview.Close();
+                });
+                designer.PreviewItem.PerformClick();
+                Assert.Equal(new[] { "BeforeShow True", "ValueChanged 5", "Submit True", "BeforePrint True" }, raised);
+                Assert.Contains("From: 5", page);
+                Assert.Equal(1, report.Parameters["From"].Value);
             });
         }
 
