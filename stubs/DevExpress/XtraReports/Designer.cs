@@ -43,7 +43,7 @@ namespace DevExpress.XtraReports.UI
         public readonly ToolStripMenuItem SaveAsItem = new ToolStripMenuItem("Save &As...");
         public readonly ToolStripMenuItem PreviewItem = new ToolStripMenuItem("&Preview");
         public readonly ToolStripMenuItem AddSubreportItem = new ToolStripMenuItem("Add &subreport");
-        public readonly TextBox Description = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, Dock = DockStyle.Fill };
+        public readonly TextBox Description = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, Dock = DockStyle.Fill, TabStop = false };
         public readonly TextBox ParameterName = new TextBox { Width = 120 };
         public readonly ComboBox ParameterType = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 150 };
         public readonly Button AddParameterButton = new Button { Text = "Add parameter", Width = 110 };
@@ -108,6 +108,7 @@ namespace DevExpress.XtraReports.UI
                 ParameterType.Items.Clear();
                 ParameterType.Items.AddRange(parameterTypes.Cast<object>().ToArray());
                 ParameterType.DisplayMember = "Value";
+                ParameterType.SelectedIndex = ParameterType.Items.Count > 0 ? 0 : -1;
                 ShowReport();
             }
         }
