@@ -154,28 +154,26 @@ namespace DevExpress.XtraWizard
         /// <summary>Validates and commits the page, then moves on unless a handler moved the wizard.</summary>
         public void Next()
         {
-            BaseWizardPage page = SelectedPage;
-            WizardPageValidatingEventArgs e = page.Validate(Direction.Forward);
-            ErrorLabel.Text = e.Valid ? "" : e.ErrorText;
-            if (!e.Valid)
-                return;
-            int index = selectedPageIndex;
-            page.Commit();
-            if (selectedPageIndex == index && index < Pages.Count - 1)
-                SelectedPageIndex = index + 1;
+            Move(Direction.Forward, page => page.Commit(), 1);
         }
 
+        /// <summary>Validates and rolls back the page, then goes back unless a handler moved the wizard.</summary>
         public void Back()
         {
+            Move(Direction.Backward, page => page.Rollback(), -1);
+        }
+
+        void Move(Direction direction, Action<BaseWizardPage> leave, int step)
+        {
             BaseWizardPage page = SelectedPage;
-            WizardPageValidatingEventArgs e = page.Validate(Direction.Backward);
+            WizardPageValidatingEventArgs e = page.Validate(direction);
             ErrorLabel.Text = e.Valid ? "" : e.ErrorText;
             if (!e.Valid)
                 return;
             int index = selectedPageIndex;
-            page.Rollback();
-            if (selectedPageIndex == index && index > 0)
-                SelectedPageIndex = index - 1;
+            leave(page);
+            if (selectedPageIndex == index && index + step >= 0 && index + step < Pages.Count)
+                SelectedPageIndex = index + step;
         }
 
         public void Finish()
