@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Linq;
 
 namespace Prirerio.Osprey.Common
 {
@@ -28,17 +29,12 @@ namespace Prirerio.Osprey.Common
                 if (parameterValues != null && parameterValues.Length > 0)
                 {
                     SqlCommandBuilder.DeriveParameters(command);
-                    int index = 0;
-                    foreach (SqlParameter parameter in command.Parameters)
-                    {
-                        if (parameter.Direction == ParameterDirection.ReturnValue)
-                            continue;
-                        if (index == parameterValues.Length)
-                            throw new ArgumentException("Fewer values than the parameters of " + spName);
-                        parameter.Value = parameterValues[index++] ?? DBNull.Value;
-                    }
-                    if (index != parameterValues.Length)
-                        throw new ArgumentException("More values than the parameters of " + spName);
+                    SqlParameter[] inputs = command.Parameters.Cast<SqlParameter>()
+                        .Where(parameter => parameter.Direction != ParameterDirection.ReturnValue).ToArray();
+                    if (inputs.Length != parameterValues.Length)
+                        throw new ArgumentException("Parameter count does not match parameter value count for " + spName);
+                    for (int i = 0; i < inputs.Length; i++)
+                        inputs[i].Value = parameterValues[i] ?? DBNull.Value;
                 }
                 return command.ExecuteScalar();
             }

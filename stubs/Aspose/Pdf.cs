@@ -43,7 +43,7 @@ namespace Aspose.Pdf
 
         public void Save(string path)
         {
-            using (FileStream stream = new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.ReadWrite))
+            using (FileStream stream = File.Create(path))
                 Save(stream);
         }
 
