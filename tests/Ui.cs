@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Windows.Forms;
-using Microsoft.Win32;
 using ReportDesigner;
 
 namespace Osprey.Tests

@@ -25,11 +25,6 @@ namespace DevExpress.XtraReports.Serialization
             this.element = element;
         }
 
-        public XElement Element
-        {
-            get { return element; }
-        }
-
         public void SerializeString(string name, string value)
         {
             element.SetAttributeValue(name, value);
