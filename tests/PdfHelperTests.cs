@@ -82,6 +82,14 @@ namespace Osprey.Tests
             Assert.Equal(10, pdfs.Count);
             Assert.Equal(new[] { 4, 1, 1, 1, 2, 1 }, pdfs.GetRange(0, 6).ConvertAll(Pages).ToArray());
             Assert.All(pdfs.GetRange(6, 4), stream => Assert.True(Pages(stream) >= 1));
+            pdfs[3].Position = 0;
+            using (PdfDocument jpeg = PdfReader.Open(pdfs[3], PdfDocumentOpenMode.Import))
+            {
+                // The JPEG that System.Drawing saved stores no resolution; its picture is still placed and drawn.
+                string content = System.Text.Encoding.ASCII.GetString(jpeg.Pages[0].Contents.CreateSingleContent().Stream.UnfilteredValue);
+                Assert.Contains(" Do", content);
+                Assert.DoesNotContain("NaN", content);
+            }
 
             string merged = Path.Combine(folder, "merged.pdf");
             PdfHelper.SaveMergedPdf(files, merged);

@@ -281,8 +281,9 @@ namespace Aspose.Pdf
                     MemoryStream png = new MemoryStream();
                     source.Save(png, System.Drawing.Imaging.ImageFormat.Png);
                     png.Position = 0;
+                    // A file that stores no resolution is taken at the 96 dpi that System.Drawing assumes for the screen.
                     using (XImage image = XImage.FromStream(png))
-                        Draw(writer, image, source.Width * 72.0 / source.HorizontalResolution, source.Height * 72.0 / source.VerticalResolution);
+                        Draw(writer, image, source.Width * 72.0 / (source.HorizontalResolution > 0 ? source.HorizontalResolution : 96), source.Height * 72.0 / (source.VerticalResolution > 0 ? source.VerticalResolution : 96));
                 }
             }
         }
