@@ -252,6 +252,11 @@ namespace Osprey.Tests
                 designer.ParameterName.Text = "FeeEarner";
                 designer.AddParameterButton.PerformClick();
                 report.Parameters["FeeEarner"].Value = new FeeEarnerLookUp { Description = "Jane Smith", Value = "JS" };
+                designer.ParameterType.SelectedIndex = 0;
+                Assert.IsType<TextBox>(designer.ValueEditor).Text = "Fees";
+                designer.ParameterName.Text = "Title";
+                designer.AddParameterButton.PerformClick();
+                Assert.Equal("Fees", report.Parameters["Title"].Value);
 
                 MemoryStream layout = new MemoryStream();
                 report.SaveLayout(layout);

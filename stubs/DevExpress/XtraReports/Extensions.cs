@@ -82,9 +82,10 @@ namespace DevExpress.XtraReports.Extensions
             return value;
         }
 
+        /// <summary>The extension's editor for a type it names in GetEditableDataTypes; the standard text editor for any other.</summary>
         public RepositoryItem CreateEditor(Parameter parameter, XtraReport report)
         {
-            return CreateRepositoryItem(parameter, parameter.Type, report);
+            return Array.IndexOf(GetEditableDataTypes(), parameter.Type) >= 0 ? CreateRepositoryItem(parameter, parameter.Type, report) : new RepositoryItemTextEdit();
         }
 
         internal bool Serializes(Type type)
