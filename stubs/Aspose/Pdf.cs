@@ -153,6 +153,7 @@ namespace Aspose.Pdf
 
         internal XGraphics Graphics { get { return graphics; } }
         internal double Left { get { return info.Margin.Left; } }
+        internal double Top { get { return info.Margin.Top; } }
         internal double Width { get { return info.PageWidth - info.Margin.Left - info.Margin.Right; } }
         internal double Bottom { get { return info.PageHeight - info.Margin.Bottom; } }
 
@@ -170,7 +171,7 @@ namespace Aspose.Pdf
         /// <summary>Makes room for a block of the given height, on a new page when this one lacks it.</summary>
         internal void Reserve(double height)
         {
-            if (Y + height > Bottom && Y > info.Margin.Top)
+            if (Y + height > Bottom && Y > Top)
                 NewPage();
         }
 
@@ -295,12 +296,10 @@ namespace Aspose.Pdf
                 width = ImageInfo.FixWidth;
                 height = ImageInfo.FixHeight;
             }
-            double available = writer.Bottom - writer.Y;
-            double scale = Math.Min(1, Math.Min(writer.Width / width, (writer.Bottom - writer.Left) / height));
+            double scale = Math.Min(1, Math.Min(writer.Width / width, (writer.Bottom - writer.Top) / height));
             width *= scale;
             height *= scale;
-            if (height > available)
-                writer.NewPage();
+            writer.Reserve(height);
             double x = writer.Left;
             if (ImageInfo.Alignment == AlignmentType.Center)
                 x += (writer.Width - width) / 2;
