@@ -25,7 +25,8 @@ namespace Osprey.Tests
         public void MetadataSurvivesTheLayout()
         {
             XReportOsprey report = new XReportOsprey(true);
-            report.ReportMetadata = new ReportMetadata { Name = "Fees", EntityName = "client", EntityType = DatabaseObjectType.View, Filtering = "id > 1" };
+            report.ReportMetadata = new ReportMetadata { Name = "Fees", EntityName = "client", EntityType = DatabaseObjectType.View, Filtering = "id > 1",
+                Columns = new[] { "name", "branch" }, Filters = new[] { new Filter { Name = "@from", FilterType = "System.Int32", Value = "3" } } };
 
             XReportOsprey loaded = RoundTrip(report);
 
@@ -33,6 +34,10 @@ namespace Osprey.Tests
             Assert.Equal("client", loaded.ReportMetadata.EntityName);
             Assert.Equal(DatabaseObjectType.View, loaded.ReportMetadata.EntityType);
             Assert.Equal("id > 1", loaded.ReportMetadata.Filtering);
+            Assert.Equal(new[] { "name", "branch" }, loaded.ReportMetadata.Columns);
+            Filter filter = Assert.Single(loaded.ReportMetadata.Filters);
+            Assert.Equal("@from System.Int32 3 ", filter.Name + " " + filter.FilterType + " " + filter.Value + " " + filter.Label);
+            Assert.Null(RoundTrip(new XReportOsprey(true) { ReportMetadata = new ReportMetadata() }).ReportMetadata.Columns);
             Assert.Equal(3, loaded.Bands.Count);
             Assert.IsType<DetailBand>(loaded.Bands[0]);
             Assert.Equal(100, loaded.Bands[1].Height);

@@ -59,9 +59,9 @@ namespace OspreyReportUtils
         #region IXRSerializable Members
 
         /// <summary>
-        /// Reads back the four keys SerializeProperties writes, so key names must match between the
+        /// Reads back the keys SerializeProperties writes, so key names must match between the
         /// two methods. A missing key gives an empty string, or DatabaseObjectType.None for
-        /// EntityType.
+        /// EntityType; with no count written, Columns and Filters stay null.
         /// </summary>
         public void DeserializeProperties(XRSerializer serializer)
         {
@@ -69,6 +69,27 @@ namespace OspreyReportUtils
             this.EntityName = serializer.DeserializeString("EntityName", "");
             this.EntityType = (DatabaseObjectType)serializer.DeserializeEnum("EntityType", typeof(DatabaseObjectType), DatabaseObjectType.None);
             this.Filtering = serializer.DeserializeString("Filtering", "");
+
+            int columnCount = (int)serializer.DeserializeValue("ColumnCount", typeof(int), -1);
+            if (columnCount >= 0)
+            {
+                this.Columns = new string[columnCount];
+                for (int i = 0; i < columnCount; i++)
+                    this.Columns[i] = serializer.DeserializeString("Column" + i, null);
+            }
+            int filterCount = (int)serializer.DeserializeValue("FilterCount", typeof(int), -1);
+            if (filterCount >= 0)
+            {
+                this.Filters = new Filter[filterCount];
+                for (int i = 0; i < filterCount; i++)
+                {
+                    this.Filters[i] = new Filter();
+                    this.Filters[i].FilterType = serializer.DeserializeString("Filter" + i + "Type", null);
+                    this.Filters[i].Name = serializer.DeserializeString("Filter" + i + "Name", null);
+                    this.Filters[i].Label = serializer.DeserializeString("Filter" + i + "Label", null);
+                    this.Filters[i].Value = serializer.DeserializeString("Filter" + i + "Value", null);
+                }
+            }
         }
 
         /// <summary>
@@ -90,6 +111,25 @@ namespace OspreyReportUtils
             serializer.SerializeString("EntityName", this.EntityName);
             serializer.SerializeEnum("EntityType", this.EntityType);
             serializer.SerializeString("Filtering", this.Filtering);
+
+            // Columns and Filters are written item by item after their counts.
+            if (this.Columns != null)
+            {
+                serializer.SerializeValue("ColumnCount", this.Columns.Length, typeof(int));
+                for (int i = 0; i < this.Columns.Length; i++)
+                    serializer.SerializeString("Column" + i, this.Columns[i]);
+            }
+            if (this.Filters != null)
+            {
+                serializer.SerializeValue("FilterCount", this.Filters.Length, typeof(int));
+                for (int i = 0; i < this.Filters.Length; i++)
+                {
+                    serializer.SerializeString("Filter" + i + "Type", this.Filters[i].FilterType);
+                    serializer.SerializeString("Filter" + i + "Name", this.Filters[i].Name);
+                    serializer.SerializeString("Filter" + i + "Label", this.Filters[i].Label);
+                    serializer.SerializeString("Filter" + i + "Value", this.Filters[i].Value);
+                }
+            }
         }
         #endregion
     }
