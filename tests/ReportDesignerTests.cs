@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -112,6 +113,10 @@ namespace Osprey.Tests
                 Assert.Equal("matter", wizard.Selected.Items[0].Text);
                 Assert.DoesNotContain("matter", Names(tables));
                 Assert.False(wizard.Add.Enabled);
+                TreeNode second = tables.Nodes[0];
+                wizard.Tree.SelectedNode = second;
+                Ui.Raise(wizard.Tree, "OnNodeMouseDoubleClick", new TreeNodeMouseClickEventArgs(second, MouseButtons.Left, 2, 0, 0));
+                Assert.Single(wizard.Selected.Items);
                 wizard.Selected.Items[0].Selected = true;
                 Ui.Raise(wizard.Selected, "OnDoubleClick", EventArgs.Empty);
                 Assert.Empty(wizard.Selected.Items);
@@ -230,6 +235,62 @@ namespace Osprey.Tests
                 Assert.Contains("Quarterly fees(" + url + ")", sources);
                 Assert.DoesNotContain("Client list(" + ClientListId + ")", sources);
                 Assert.Equal(storage.GetStandardUrls(null).Length - 1, sources.Length);
+                designer.SubreportSources.SelectedItem = "Quarterly fees(" + url + ")";
+                designer.PlaceSubreport();
+                Assert.Equal(storage.GetData(url), storage.GetData(clientList.Bands[0].Controls.Last().ReportSourceUrl));
+
+                // The service gives its reports fifteen a page; the storage lists them all.
+                using (SqlConnection connection = new SqlConnection(DatabaseTests.ConnString))
+                {
+                    connection.Open();
+                    try
+                    {
+                        for (int i = 1; i <= 15; i++)
+                        {
+                            SqlCommand insert = new SqlCommand("INSERT INTO reports (id, name) VALUES (@id, @name)", connection);
+                            insert.Parameters.AddWithValue("@id", Guid.NewGuid());
+                            insert.Parameters.AddWithValue("@name", "Paged " + i);
+                            insert.ExecuteNonQuery();
+                        }
+                        string[] all = new DataSetReportStorage().GetStandardUrls(null);
+                        Assert.Equal(18, all.Length);
+                        Assert.Contains(all, entry => entry.StartsWith("Paged 15("));
+                    }
+                    finally
+                    {
+                        new SqlCommand("DELETE FROM reports WHERE name LIKE 'Paged %'", connection).ExecuteNonQuery();
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void ColumnsMoveBetweenTheListsWithoutLosingAny()
+        {
+            Ui.Run(() =>
+            {
+                ChooseReportColumnsControl columns = new ChooseReportColumnsControl { Entity = "client" };
+                Form host = new Form();
+                host.Controls.Add(columns);
+                host.Show();
+                columns.LoadData();
+                ListView available = Ui.Find<ListView>(columns, "lvAvailableColumns");
+                ListView selected = Ui.Find<ListView>(columns, "lvSelectedColumns");
+                string[] all = available.Items.Cast<ListViewItem>().Select(item => item.Text).OrderBy(text => text).ToArray();
+                Assert.Equal(5, all.Length);
+
+                available.Items[1].Selected = true;
+                Ui.Find<SimpleButton>(columns, "btnAddColumn").PerformClick();
+                Ui.Find<SimpleButton>(columns, "btnAddAllColumns").PerformClick();
+                Assert.Empty(available.Items);
+                Assert.Equal(all, columns.SelectedColumns.OrderBy(text => text));
+                Assert.True(columns.ValidateDataOnCommit());
+
+                selected.Items[0].Selected = true;
+                Ui.Find<SimpleButton>(columns, "btnRemoveColumn").PerformClick();
+                Ui.Find<SimpleButton>(columns, "btnRemoveAllColumns").PerformClick();
+                Assert.Empty(columns.SelectedColumns);
+                Assert.Equal(all, available.Items.Cast<ListViewItem>().Select(item => item.Text).OrderBy(text => text));
             });
         }
 

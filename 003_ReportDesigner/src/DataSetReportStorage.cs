@@ -39,7 +39,15 @@ namespace ReportDesigner
                     table.Columns.Add("Name");
                     table.Columns.Add("Id");
                     table.Columns.Add("Buffer", typeof(byte[]));
-                    var reports = WSProxySingleton.GetInstance().GetReports(0, 15, string.Empty, string.Empty, string.Empty, null, Guid.Empty, ref totalRecords);
+                    // The service gives fifteen reports a page; pages are read until all are in.
+                    List<Service.Report> reports = new List<Service.Report>();
+                    Service.Report[] page;
+                    do
+                    {
+                        page = WSProxySingleton.GetInstance().GetReports(reports.Count / 15, 15, string.Empty, string.Empty, string.Empty, null, Guid.Empty, ref totalRecords);
+                        reports.AddRange(page);
+                    }
+                    while (page.Length == 15 && reports.Count < totalRecords);
                     foreach (Service.Report report in reports)
                     {
                         DataRow row = table.NewRow();
@@ -88,8 +96,8 @@ namespace ReportDesigner
         DataRow FindRow(string url)
         {
             // Apostrophes are doubled so a url cannot break the Select filter, and null is
-            // searched as an empty Id.
-            DataRow[] rows = ReportStorage.Select(string.Format("Id = '{0}'", (url ?? string.Empty).Replace("'", "''")));
+            // searched as an empty Id. A url from GetStandardUrls, "Name(Id)", finds its row too.
+            DataRow[] rows = ReportStorage.Select(string.Format("Id = '{0}' OR Name + '(' + Id + ')' = '{0}'", (url ?? string.Empty).Replace("'", "''")));
             if (rows.Length == 0)
             {
                 return null;
@@ -127,14 +135,16 @@ namespace ReportDesigner
         }
         public override string GetNewUrl()
         {
-            StorageEditorForm form = CreateForm();
-            // The name box is disabled, so the user can only pick an existing report. Cancelling
-            // returns an empty string.
-            form.txtReportName.Enabled = false;
-
-            if (form.ShowDialog() == DialogResult.OK)
+            using (StorageEditorForm form = CreateForm())
             {
-                return form.SelectedReportId;
+                // The name box is disabled, so the user can only pick an existing report. Cancelling
+                // returns an empty string.
+                form.txtReportName.Enabled = false;
+
+                if (form.ShowDialog() == DialogResult.OK)
+                {
+                    return form.SelectedReportId;
+                }
             }
             return string.Empty;
         }
@@ -151,24 +161,26 @@ namespace ReportDesigner
 
         public override string SetNewData(XtraReport report, string defaultUrl)
         {
-            StorageEditorForm storageForm = CreateForm();
-            storageForm.txtReportName.Text = defaultUrl;
-            storageForm.lstReports.Enabled = false;
-
-            if (storageForm.ShowDialog() == DialogResult.OK)
+            using (StorageEditorForm storageForm = CreateForm())
             {
-                string newUrl = storageForm.txtReportName.Text;
-                // Empty names and names already stored are rejected. The report is then not stored,
-                // and an empty string is returned. A stored report's url is its new Id, as FindRow
-                // and GetNewUrl expect.
-                if (!string.IsNullOrEmpty(newUrl) && ReportStorage.Select(string.Format("Name = '{0}'", newUrl.Replace("'", "''"))).Length == 0)
+                storageForm.txtReportName.Text = defaultUrl;
+                storageForm.lstReports.Enabled = false;
+
+                if (storageForm.ShowDialog() == DialogResult.OK)
                 {
-                    SetData(report, newUrl);
-                    TypeDescriptor.GetProperties(typeof(XtraReport))["DisplayName"].SetValue(report, newUrl);
-                    return report.Extensions["StorageID"];
+                    string newUrl = storageForm.txtReportName.Text;
+                    // Empty names and names already stored are rejected. The report is then not stored,
+                    // and an empty string is returned. A stored report's url is its new Id, as FindRow
+                    // and GetNewUrl expect.
+                    if (!string.IsNullOrEmpty(newUrl) && ReportStorage.Select(string.Format("Name = '{0}'", newUrl.Replace("'", "''"))).Length == 0)
+                    {
+                        SetData(report, newUrl);
+                        TypeDescriptor.GetProperties(typeof(XtraReport))["DisplayName"].SetValue(report, newUrl);
+                        return report.Extensions["StorageID"];
+                    }
+                    else
+                        MessageBox.Show("Incorrect report name", "Error", MessageBoxButtons.OKCancel, MessageBoxIcon.Error);
                 }
-                else
-                    MessageBox.Show("Incorrect report name", "Error", MessageBoxButtons.OKCancel, MessageBoxIcon.Error);
             }
             return string.Empty;
         }

@@ -23,7 +23,7 @@ namespace ReportDesigner
                 //Confirm if the source is retgistered
                 if (!EventLog.SourceExists(sSource))
                 {
-                    EventLog.CreateEventSource(sSource + " system log created at: " + DateTime.Now.ToString(), sSource);
+                    EventLog.CreateEventSource(sSource, sSource + " system log created at: " + DateTime.Now.ToString());
                 }
 
                 //Create EventLog instance

@@ -92,6 +92,10 @@ namespace ReportDesigner
             }
             catch (Exception ex)
             {
+                // a value that could not be read or decrypted gives null, as documented
+                returnValue = null;
+                openKey.Close();
+
                 // log the exception for support purposes
                 Logger.CreateLog(ex);
 
@@ -127,11 +131,12 @@ namespace ReportDesigner
         public bool Write(string keyName, object keyValue, bool encrypt)
         {
             bool returnValue = false;
+            RegistryKey openKey = null;
 
             // try the write, log any exceptions
             try
             {
-                RegistryKey openKey =
+                openKey =
                 _baseRegistryKey.CreateSubKey(_subKey);
 
                 if (encrypt)
@@ -146,6 +151,8 @@ namespace ReportDesigner
             }
             catch (Exception ex)
             {
+                if (openKey != null) openKey.Close();
+
                 // log the exception for support purposes
                 Logger.CreateLog(ex);
 

@@ -133,9 +133,12 @@ namespace ReportDesigner.ReportDataWizard
 
         private void btnAddAllColumns_Click(object sender, EventArgs e)
         {
-            lvSelectedColumns.Items.Clear();
+            // Items is snapshotted into an array first, as in AddColumn, because removing items
+            // changes that collection while the loop runs.
+            ListViewItem[] items = new ListViewItem[lvAvailableColumns.Items.Count];
+            lvAvailableColumns.Items.CopyTo(items, 0);
 
-            foreach (ListViewItem item in lvAvailableColumns.Items)
+            foreach (ListViewItem item in items)
             {
                 lvSelectedColumns.Items.Add(item.Text);
                 item.Remove();
@@ -167,9 +170,10 @@ namespace ReportDesigner.ReportDataWizard
 
         private void btnRemoveAllColumns_Click(object sender, EventArgs e)
         {
-            lvAvailableColumns.Items.Clear();
+            ListViewItem[] items = new ListViewItem[lvSelectedColumns.Items.Count];
+            lvSelectedColumns.Items.CopyTo(items, 0);
 
-            foreach (ListViewItem item in lvSelectedColumns.Items)
+            foreach (ListViewItem item in items)
             {
                 lvAvailableColumns.Items.Add(item.Text);
                 item.Remove();

@@ -74,8 +74,9 @@ namespace ReportDesigner.ReportDataWizard
 					 TreeNode treeNode = tvAvailableItmes.SelectedNode;
 					 // Category roots are excluded by Name, not Tag, because they carry a
 					 // DatabaseObjectType tag just like leaves. Moving the node out of the tree
-					 // keeps an object from being picked twice.
-					 if (treeNode != null && treeNode.Name != "Tables" && treeNode.Name != "Views" && treeNode.Name != "StoredProcedures")
+					 // keeps an object from being picked twice, and only one object is taken,
+					 // also by a double-click while the add button is disabled.
+					 if (treeNode != null && treeNode.Name != "Tables" && treeNode.Name != "Views" && treeNode.Name != "StoredProcedures" && lvSelectedItems.Items.Count < 1)
 					 {
 							ListViewItem newItem = new ListViewItem(treeNode.Text);
 							newItem.Tag = treeNode.Tag;
@@ -177,6 +178,8 @@ namespace ReportDesigner.ReportDataWizard
 
 					 foreach(string item in itemList)
 					 {
+							 // The selected object stays out of the tree when it is refilled.
+							 if (lvSelectedItems.Items.Count > 0 && EntityName == item && EntityType == objectType) continue;
 							 newNode = new TreeNode(item);
 							 newNode.Tag = objectType;
 							 this.tvAvailableItmes.Nodes[parentNode].Nodes.Add(newNode);
