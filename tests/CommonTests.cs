@@ -71,6 +71,7 @@ namespace Osprey.Tests
                 Assert.Equal("", Encryption.Encrypt("", method));
             }
             Assert.NotEqual(Encryption.Encrypt("abc", EncryptionMethod.DES), Encryption.Encrypt("abc", EncryptionMethod.TripleDES));
+            Assert.Null(Encryption.Encrypt("abc", default(EncryptionMethod)));
 
             byte[] sha1 = SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes("pass" + "salt"));
             Assert.Equal(BitConverter.ToString(sha1).Replace("-", ""), Encryption.CreatePasswordHash("pass", "salt"));
@@ -86,11 +87,14 @@ namespace Osprey.Tests
             Assert.Matches("^[a-zA-Z0-9]+$", password);
 
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-GB");
             try
             {
-                Assert.Equal(new DateTime(2024, 2, 29), DateOperations.EndOfMonth(new DateTime(2024, 2, 10)));
-                Assert.Equal(new DateTime(2024, 12, 31), DateOperations.EndOfMonth(new DateTime(2024, 12, 1)));
+                foreach (string name in new[] { "en-GB", "en-US" })
+                {
+                    Thread.CurrentThread.CurrentCulture = new CultureInfo(name);
+                    Assert.Equal(new DateTime(2024, 2, 29), DateOperations.EndOfMonth(new DateTime(2024, 2, 10)));
+                    Assert.Equal(new DateTime(2024, 12, 31), DateOperations.EndOfMonth(new DateTime(2024, 12, 1)));
+                }
             }
             finally
             {
@@ -124,8 +128,10 @@ namespace Osprey.Tests
         [Fact]
         public void ExceptionsKeepTheirMessages()
         {
-            Exception posting = Assert.Throws<OspreyTransactionSprocException>(() => new OspreyTransactionSprocException("PostFees", 3));
+            OspreyTransactionSprocException posting = new OspreyTransactionSprocException("PostFees", 3);
             Assert.Equal("SQL Posting Error.", posting.Message);
+            Assert.Equal("PostFees", posting.procedureName);
+            Assert.Equal(3, posting.intStatus);
             Assert.Equal("denied", new InternalSecurityException("denied").Message);
         }
     }

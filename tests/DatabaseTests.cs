@@ -124,7 +124,7 @@ namespace Osprey.Tests
             Assert.Equal("127.0.0.1", ApplicationSettings.SMTPServer);
             Assert.StartsWith("Data Source=127.0.0.1,14330;Initial Catalog=osprey", ApplicationSettings.ConnString);
             Assert.Equal(45, ApplicationSettings.ApplicationTimeout);
-            HttpRuntime.Cache["ApplicationTimeout"] = 60;
+            HttpRuntime.Cache["site.local_ApplicationTimeout"] = 60;
             Assert.Equal(60, ApplicationSettings.ApplicationTimeout);
             WebSite.Request("other.local");
             Assert.Equal("Other Group", ApplicationSettings.GroupName);

@@ -105,6 +105,8 @@ namespace Osprey.Tests
             string converted = PdfHelper.ConvertSingleFile(files[7]);
             Assert.Equal(Path.Combine(folder, "office-doc.pdf"), converted);
             Assert.True(Pages(converted) >= 1);
+            Assert.Equal(Path.Combine(folder, "office-docx.pdf"), PdfHelper.ConvertSingleFile(files[6]));
+            Assert.True(File.Exists(files[6]));
         }
     }
 }

@@ -37,6 +37,7 @@ namespace Osprey.Tests
             Assert.False(ApplicationSettings.KPILoadOnDemand);
             Assert.False(ApplicationSettings.EnableDocumentActiveX);
             Assert.Equal("1.0", ApplicationSettings.Version);
+            Assert.Equal("banner.swf", ApplicationSettings.FlashBanner);
 
             DataTable menu = new DataTable();
             ApplicationSettings.CachedData.SetUserAccessData("jsmith", menu);
@@ -67,6 +68,11 @@ namespace Osprey.Tests
             Assert.Contains("MESSAGE:disk nearly full", log);
             Assert.Contains("USER:jsmith", log);
             Assert.Contains("INNEREXCEPTION:inner cause", log);
+
+            // An error from outside a request is logged too (its mail finds no server here).
+            string nightly = "nightly posting failed " + Guid.NewGuid();
+            Logger.LogError(null, "batch", new Exception(nightly));
+            Assert.Contains("MESSAGE:" + nightly, File.ReadAllText(LogFile(".errorlog.config")));
 
             // A minimal SMTP listener on this machine takes the error mail (smtpServer is 127.0.0.1).
             TcpListener listener = new TcpListener(IPAddress.Loopback, 25);

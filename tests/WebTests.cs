@@ -134,9 +134,12 @@ namespace Osprey.Tests
             Assert.Equal("<script type=\"text/javascript\" >Refresh();</script>", UIControlOperations.InjectJavaScript("Refresh"));
             Assert.Equal("<script type=\"text/javascript\" >Go(1);</script>", UIControlOperations.InjectJavaScriptParms("Go(1);"));
 
+            UserControl part = new UserControl { ID = "part" };
             Button button = new Button { ID = "save" };
+            part.Controls.Add(button);
+            form.Controls.Add(part);
             UIControlOperations.SetDefaultButton(button, name);
-            Assert.Contains("getElementById('save').click()", name.Attributes["onkeydown"]);
+            Assert.Contains("getElementById('part_save').click()", name.Attributes["onkeydown"]);
             TextBox notes = new TextBox { TextMode = TextBoxMode.MultiLine };
             UIControlOperations.SetDefaultButton(button, notes);
             Assert.Null(notes.Attributes["onkeydown"]);
@@ -157,7 +160,7 @@ namespace Osprey.Tests
             cookies.Add(user);
             cookies.Add(new HttpCookie("plain", "x"));
             Assert.True(HttpOperations.CookieExists(cookies, "user"));
-            Assert.False(HttpOperations.CookieExists(cookies, "plain"));
+            Assert.True(HttpOperations.CookieExists(cookies, "plain"));
             Assert.False(HttpOperations.CookieExists(cookies, "none"));
         }
     }

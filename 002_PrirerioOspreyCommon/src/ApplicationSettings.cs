@@ -116,28 +116,29 @@ namespace Prirerio.Osprey.Common
         }
 
         /// <summary>
-        /// Cached in the application-wide cache under one key with no host in it, so the first site
-        /// to read it sets the value for every host sharing the process.
+        /// Cached in the application-wide cache under a key that holds the request host, as the
+        /// site's database it comes from depends on the host.
         /// </summary>
         static public int ApplicationTimeout
         {
             get
             {
                 // Default of 480 is overwritten on both branches; the database helper also falls
-                // back to 480 when the column is NULL.
+                // back to 480 when the column is NULL or sysinfo has no row.
                 int value = 480;
 
                 // Read and write are separate steps, so concurrent first requests may each query
                 // the database; the last write wins, and the results are the same value.
-                if (HttpContext.Current.Cache["ApplicationTimeout"] == null)
+                string cacheKey = HttpContext.Current.Request.Url.Host + "_ApplicationTimeout";
+                if (HttpContext.Current.Cache[cacheKey] == null)
                 {
                     value = GetApplicationTimeoutFromDB();
 
-                    HttpContext.Current.Cache["ApplicationTimeout"] = value;
+                    HttpContext.Current.Cache[cacheKey] = value;
                 }
                 else
                 {
-                    value = Convert.ToInt32(HttpContext.Current.Cache["ApplicationTimeout"]);
+                    value = Convert.ToInt32(HttpContext.Current.Cache[cacheKey]);
                 }
 
                 return value;
@@ -334,14 +335,12 @@ namespace Prirerio.Osprey.Common
                     string domainID;
                     domainID = HttpContext.Current.Request.Url.Host;
 
-                    // Reads the ExcelDocumentControlClassID key on both branches, so it returns
-                    // the same value as ExcelDocumentControlClassID.
                     return ProgramSettingsStoredProcedures.GetDomainKeyValue(
-                        _settingsConstring, domainID, "ExcelDocumentControlClassID");
+                        _settingsConstring, domainID, "flashBanner");
                 }
                 else
                 {
-                    return WebConfigurationManager.AppSettings["ExcelDocumentControlClassID"];
+                    return WebConfigurationManager.AppSettings["flashBanner"];
                 }
             }
         }
@@ -382,9 +381,8 @@ namespace Prirerio.Osprey.Common
                 {
                     retString = WebConfigurationManager.AppSettings["NotConvertedDocumentsPath"];
                 }
-                // Only the empty string short-circuits; a null value reaches EndsWith and throws
-                // NullReferenceException.
-                if (retString == System.String.Empty ) return System.String.Empty;
+                // A missing key (null) counts as empty.
+                if (System.String.IsNullOrEmpty(retString)) return System.String.Empty;
                 // Guarantees a trailing backslash so callers can append a file name, e.g.
                 // "D:\\docs" becomes "D:\\docs\\".
                 if (!retString.EndsWith("\\"))
@@ -738,7 +736,7 @@ namespace Prirerio.Osprey.Common
                 {
                     retString = WebConfigurationManager.AppSettings["SharedFilePath"];
                 }
-                if (retString == System.String.Empty ) return System.String.Empty;
+                if (System.String.IsNullOrEmpty(retString)) return System.String.Empty;
                 if (! retString.EndsWith("\\"))
                 {
                     retString = retString  + "\\";
@@ -767,10 +765,10 @@ namespace Prirerio.Osprey.Common
                 {
                     retString = WebConfigurationManager.AppSettings["SharedFileUrl"];
                 }
-                if (retString == System.String.Empty ) return System.String.Empty;
-                if (! retString.EndsWith("\\"))
+                if (System.String.IsNullOrEmpty(retString)) return System.String.Empty;
+                if (! retString.EndsWith("/"))
                 {
-                    retString  = retString  + "\\";
+                    retString  = retString  + "/";
                 }
                 return retString ;
             }
@@ -796,10 +794,10 @@ namespace Prirerio.Osprey.Common
                 {
                     retString = WebConfigurationManager.AppSettings["ApplicationVirtualPath"];
                 }
-                if (retString == System.String.Empty ) return System.String.Empty;
-                if (! retString.EndsWith("\\"))
+                if (System.String.IsNullOrEmpty(retString)) return System.String.Empty;
+                if (! retString.EndsWith("/"))
                 {
-                    retString  = retString  + "\\";
+                    retString  = retString  + "/";
                 }
                 return retString ;
             }
@@ -975,13 +973,12 @@ namespace Prirerio.Osprey.Common
                 {
                     conn.Open();
 
-                    // ExecuteScalar returns null, not DBNull, when sysinfo has no rows;
-                    // Convert.ToInt32(null) then gives 0 rather than the 480 default.
+                    // ExecuteScalar returns null, not DBNull, when sysinfo has no rows.
                     retVal = cmd.ExecuteScalar(); 
                 }
             }
 
-            return retVal == DBNull.Value ? 480 :  Convert.ToInt32(retVal);
+            return retVal == null || retVal == DBNull.Value ? 480 :  Convert.ToInt32(retVal);
         }
 
         static public string ExchangeURL

@@ -31,10 +31,10 @@ namespace Prirerio.Osprey.Common
 		{
 
 			DateTime retDate;
-			// Builds the first of next month as day/month/year text; DateTime.Parse uses the
-			// current culture, so this relies on a day-first culture. Example: 15 Jan 2024 gives
+			// Builds the first of next month as day/month/year text, read with the project's
+			// day-first formats whatever the current culture. Example: 15 Jan 2024 gives
 			// "01/2/2024", 1 Feb, then minus one day is 31 Jan.
-			retDate = DateTime.Parse("01/" + aDate.AddMonths(1).Month.ToString()  + "/" + aDate.AddMonths(1).Year.ToString());
+			retDate = DateTime.Parse("01/" + aDate.AddMonths(1).Month.ToString()  + "/" + aDate.AddMonths(1).Year.ToString(), DateTimeSettings.DateTimeFormats);
 
 			return retDate.AddDays(-1);
 

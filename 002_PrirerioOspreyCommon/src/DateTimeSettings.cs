@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Runtime.CompilerServices;
 
 namespace Prirerio.Osprey.Common
 {
@@ -9,6 +10,8 @@ namespace Prirerio.Osprey.Common
 
         public static DateTimeFormatInfo DateTimeFormats
         {
+            // Synchronized with SetDateTimeFormats, so no reader sees the formats half set.
+            [MethodImpl(MethodImplOptions.Synchronized)]
             get
             {
                 if (pDateTimeFormats == null)
@@ -20,6 +23,7 @@ namespace Prirerio.Osprey.Common
             }
         }
 
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static void SetDateTimeFormats()
         {
             pDateTimeFormats = new DateTimeFormatInfo();

@@ -67,7 +67,10 @@ namespace Prirerio.Osprey.Common
                     ms.Close();
                 }
                 catch
-                { }
+                {
+                    // A failure gives null, never the plain text as if it were encrypted.
+                    retVal = null;
+                }
             }
 
             return retVal;
@@ -106,7 +109,7 @@ namespace Prirerio.Osprey.Common
                     sr.Close();
 
                 }
-                catch { }
+                catch { retVal = null; }
             }
 
             return retVal;

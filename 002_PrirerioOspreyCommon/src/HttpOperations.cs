@@ -11,8 +11,7 @@ namespace Prirerio.Osprey.Common
             string cookieName)
         {
             HttpCookie cookie = cookies[cookieName];
-            // A cookie that holds only a plain value, with no subkeys, is reported as absent too.
-            if (cookie == null || !cookie.HasKeys)
+            if (cookie == null)
             {
                 return false;
             }

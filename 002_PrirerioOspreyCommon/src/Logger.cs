@@ -307,7 +307,7 @@ namespace Prirerio.Osprey.Common
                 sb.Append("-------------------------\n");
                 sb.AppendFormat("DATE:{0}\n", DateTime.Now.ToString());
                 sb.AppendFormat("USER:{0}\n", user);
-                sb.AppendFormat("PATH:{0}\n", req.PhysicalPath);
+                sb.AppendFormat("PATH:{0}\n", req != null ? req.PhysicalPath : null);
                 if (req != null && req.QueryString != null)
                 {
                     sb.AppendFormat("QUERY:{0}\n", req.QueryString.ToString());

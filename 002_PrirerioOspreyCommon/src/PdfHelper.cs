@@ -34,7 +34,7 @@ namespace Prirerio.Osprey.Common
                 {
                     Pdf pdf = new Pdf();
                     Aspose.Pdf.Section section = pdf.Sections.Add();
-                    pdf.Save(filePath);
+                    pdf.Save(fs);
                 }
 
                 foreach (MemoryStream item in lst)
@@ -85,7 +85,7 @@ namespace Prirerio.Osprey.Common
                         {
                             Workbook excelWorkBook = new Workbook();
                             excelWorkBook.Open(inputMs);
-                            excelWorkBook.Save(ms, Aspose.Cells.FileFormatType.Default);
+                            excelWorkBook.Save(ms, Aspose.Cells.FileFormatType.AsposePdf);
 
                             // Bind XML to PDF and save resulting PDF to MemoryStream
                             Pdf pdf = new Pdf();
@@ -138,6 +138,7 @@ namespace Prirerio.Osprey.Common
                         Aspose.Pdf.Section sectionTxt = pdfDocumentTxt.Sections.Add();
 
                         Aspose.Pdf.Text text = new Aspose.Pdf.Text(tr.ReadToEnd());
+                        tr.Close();
                         sectionTxt.Paragraphs.Add(text);
 
                         pdfDocumentTxt.Save(outputMs);
@@ -150,9 +151,11 @@ namespace Prirerio.Osprey.Common
 
                         Aspose.Pdf.Section sectionHtml = pdfDocumentHtml.Sections.Add();
                         Aspose.Pdf.Text textHtml = new Aspose.Pdf.Text(trHtml.ReadToEnd());
+                        trHtml.Close();
 
                         textHtml.IsHtmlTagSupported = true;
-                        pdfDocumentHtml.HtmlInfo.ImgUrl = "D:/pdftest/MemoryStream/";
+                        // Relative image references are read from the page's own folder.
+                        pdfDocumentHtml.HtmlInfo.ImgUrl = info.DirectoryName + Path.DirectorySeparatorChar;
 
                         sectionHtml.Paragraphs.Add(textHtml);
                         pdfDocumentHtml.Save(outputMs);
@@ -247,7 +250,7 @@ namespace Prirerio.Osprey.Common
         {
             // Converts Microsoft Word DOC to Adobe PDF format
 
-            string strEndFilePath = fn.Replace(".doc", ".pdf");
+            string strEndFilePath = Path.ChangeExtension(fn, ".pdf");
 
             // Open the source Word document
 

@@ -242,8 +242,13 @@ namespace Prirerio.Osprey.Common {
 			thisCommand.Connection.Open();
 			// The description is the first column of the first row returned, not the value of
 			// @RETURN_VALUE.
-			Object returnValue = thisCommand.ExecuteScalar();
-			thisCommand.Connection.Close();
+			Object returnValue;
+			try {
+				returnValue = thisCommand.ExecuteScalar();
+			}
+			finally {
+				thisCommand.Connection.Close();
+			}
 
 			// If no rows come back this returns null, and a database NULL makes the cast throw.
 			return((string)returnValue);

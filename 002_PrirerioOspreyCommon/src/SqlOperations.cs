@@ -260,8 +260,15 @@ namespace Prirerio.Osprey.Common
 			cmd.Parameters["@strTable"].Value = strTable;
 							
 			cmd.Connection.Open();
-			object temp = cmd.ExecuteScalar();
-			cmd.Connection.Close();
+			object temp;
+			try
+			{
+				temp = cmd.ExecuteScalar();
+			}
+			finally
+			{
+				cmd.Connection.Close();
+			}
 
 			// ExecuteScalar returns null when no row comes back, so null is returned. A DBNull
 			// value makes this cast throw.
@@ -280,8 +287,15 @@ namespace Prirerio.Osprey.Common
 			conn.Open();
 			// The procedure must return a bit in its first column. No row or a NULL value makes
 			// this cast throw.
-			bool procExists = (bool) cmd.ExecuteScalar();
-			conn.Close();
+			bool procExists;
+			try
+			{
+				procExists = (bool) cmd.ExecuteScalar();
+			}
+			finally
+			{
+				conn.Close();
+			}
 			return procExists;		
 		}
 
@@ -295,8 +309,15 @@ namespace Prirerio.Osprey.Common
 			cmd.Parameters["@tableName"].Value = tableName;
 					
 			conn.Open();
-			bool tableExists = (bool) cmd.ExecuteScalar();
-			conn.Close();
+			bool tableExists;
+			try
+			{
+				tableExists = (bool) cmd.ExecuteScalar();
+			}
+			finally
+			{
+				conn.Close();
+			}
 			return tableExists;		
 		}
 		
@@ -314,8 +335,15 @@ namespace Prirerio.Osprey.Common
 
 			conn.Open();
 			// Any matching row counts as existing, and no row gives null.
-			bool exists = cmd.ExecuteScalar() == null ? false : true ;
-			conn.Close();
+			bool exists;
+			try
+			{
+				exists = cmd.ExecuteScalar() == null ? false : true ;
+			}
+			finally
+			{
+				conn.Close();
+			}
 
 			return exists;
 		}
@@ -332,8 +360,15 @@ namespace Prirerio.Osprey.Common
 			cmd.Parameters.AddWithValue( "@mattNo", mattNo );
 
 			conn.Open();
-			bool exists = cmd.ExecuteScalar() == null ? false : true ;
-			conn.Close();
+			bool exists;
+			try
+			{
+				exists = cmd.ExecuteScalar() == null ? false : true ;
+			}
+			finally
+			{
+				conn.Close();
+			}
 
 			return exists;
 		}

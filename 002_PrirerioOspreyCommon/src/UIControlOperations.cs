@@ -505,15 +505,19 @@ namespace Prirerio.Osprey.Common
 			if(HttpContext.Current.Handler is Page)
 			{
 				Page p = (Page)HttpContext.Current.Handler;
-				// When ajax is enabled and onload is false, this still appends a ShowMessage()
-				// call, which has no matching function.
 				if(AjaxEnabled)
 				{
-					sb.Append(Environment.NewLine);
-					sb.Append("ShowMessage();");
-					sb.Append(Environment.NewLine);
+					// Without onload the alert is called directly, and there is no ShowMessage.
+					if(onload)
+					{
+						sb.Append(Environment.NewLine);
+						sb.Append("ShowMessage();");
+						sb.Append(Environment.NewLine);
+					}
 					// Both branches use the "alert" key, so a second popup in one request is
-					// dropped.
+					// dropped. Through the page's ScriptManager, if it has one, the script also
+					// reaches a partial update.
+					ScriptManager.RegisterClientScriptBlock(p, p.GetType(), "alert", sb.ToString(), true);
 					p.ClientScript.RegisterClientScriptBlock(p.GetType(), "alert", sb.ToString(), true);
 				}
 				else 
@@ -600,8 +604,8 @@ namespace Prirerio.Osprey.Common
 		    // In a multi-line box, Enter must still insert line breaks.
 		    if( tb.TextMode == TextBoxMode.MultiLine ) return;
 			// Enter (key code 13) clicks the button and returns false to block the browser's own
-			// submit. The element id is the button's UniqueID.
-			tb.Attributes.Add("onkeydown", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {document.getElementById('" + button.UniqueID + "').click();return false;}} else {return true}; ");
+			// submit. The element id is the button's ClientID, as the page renders it.
+			tb.Attributes.Add("onkeydown", "if(event.which || event.keyCode){if ((event.which == 13) || (event.keyCode == 13)) {document.getElementById('" + button.ClientID + "').click();return false;}} else {return true}; ");
 		}
 	}
 }

@@ -78,20 +78,21 @@ namespace Aspose.Words
 
 namespace Aspose.Cells
 {
-    public enum FileFormatType { Default }
+    public enum FileFormatType { Default, AsposePdf }
 
+    /// <summary>Saved as AsposePdf, the workbook is the PDF that LibreOffice makes of it; saved as Default, it is the spreadsheet file itself.</summary>
     public class Workbook
     {
-        byte[] pdf;
+        byte[] workbook;
 
         public void Open(Stream stream)
         {
-            pdf = OfficeConverter.ToPdf(stream, ".xls");
+            workbook = ((MemoryStream)Pdf.Pdf.Copy(stream)).ToArray();
         }
 
         public void Save(Stream stream, FileFormatType format)
         {
-            OfficeConverter.Write(pdf, stream);
+            OfficeConverter.Write(format == FileFormatType.AsposePdf ? OfficeConverter.ToPdf(new MemoryStream(workbook), ".xls") : workbook, stream);
         }
     }
 }

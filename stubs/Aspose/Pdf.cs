@@ -332,16 +332,13 @@ namespace Aspose.Pdf.Kit
     public class PdfFileEditor
     {
         /// <summary>
-        /// Writes every page of every input, in order, and closes the output (PdfHelper writes a
-        /// blank page to the same path afterwards when there were no inputs).
+        /// Writes every page of every input, in order, and closes the output; with no inputs it
+        /// writes nothing, leaves the output open and returns false.
         /// </summary>
         public bool Concatenate(System.IO.Stream[] inputs, System.IO.Stream output)
         {
             if (inputs.Length == 0)
-            {
-                output.Close();
                 return false;
-            }
             using (PdfDocument merged = new PdfDocument())
             {
                 foreach (System.IO.Stream input in inputs)

@@ -24,9 +24,9 @@ namespace Prirerio.Osprey.Common.Constants
 			}
 			if ( selectByValue != null ) 
 			{
-				// selectByValue must match an item's value, or FindByValue returns null and this
-				// line throws.
-				control.Items.FindByValue( selectByValue ).Selected = true;
+				// A value that matches no item leaves nothing selected.
+				ListItem item = control.Items.FindByValue( selectByValue );
+				if ( item != null ) item.Selected = true;
 			}
 		}
 	}

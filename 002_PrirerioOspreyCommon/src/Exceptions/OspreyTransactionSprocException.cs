@@ -38,14 +38,11 @@ namespace Prirerio.Osprey.Common.Exceptions
         }
 
         public OspreyTransactionSprocException(string procName, int flagNo)
+            : base("SQL Posting Error.")
         {
 
             pProcedureName = procName;
             pIntStatus = flagNo;
-
-            String message = "SQL Posting Error.";
-
-            throw new OspreyTransactionSprocException(message);
 
         }
     }
