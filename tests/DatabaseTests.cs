@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Osprey.Tests
 {
-    /// <summary>002's database jobs against the SQL Server stand-in (started by stubs/services).</summary>
+    /// <summary>Prirerio.Osprey.Common's database operations against the SQL Server stand-in (started by stubs/services).</summary>
     public class DatabaseTests
     {
         internal const string ConnString = "Data Source=127.0.0.1,14330;Initial Catalog=osprey;user id=osprey;Password=osprey";

@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Osprey.Tests
 {
-    /// <summary>The Report Designer's jobs through its own code, against the report service stand-in.</summary>
+    /// <summary>The Report Designer's work through its own code, against the report service stand-in.</summary>
     public class ReportDesignerTests
     {
         const string ClientListId = "6f1a2b3c-0001-4000-8000-000000000001";

@@ -4,7 +4,7 @@
 <%@ Import Namespace="Prirerio.Osprey.Common" %>
 <%@ Import Namespace="Prirerio.Osprey.Common.Constants" %>
 <script runat="server">
-    // A few of Prirerio.Osprey.Common's jobs as a page of the firm's web application uses them.
+    // A few of Prirerio.Osprey.Common's helpers as a page of the firm's web application uses them.
     protected void Page_Load(object sender, EventArgs e)
     {
         groupName.Text = ApplicationSettings.GroupName;

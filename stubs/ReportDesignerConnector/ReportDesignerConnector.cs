@@ -1,6 +1,7 @@
 // Stand-in for the firm server's report service (services/ReportDesignerConnector.asmx), which is
 // not part of this project: the database objects and reports that the Report Designer asks for,
-// read from the demo database through 002's SqlOperations and the SQL Server stand-in.
+// read from the demo database through Prirerio.Osprey.Common's SqlOperations and the SQL Server
+// stand-in.
 using System;
 using System.Collections.Generic;
 using System.Data;
