@@ -226,13 +226,11 @@ namespace ReportDesigner
             List<string> list = new List<string>();
             foreach (DataRow row in ReportStorage.Rows)
             {
-                // "ID" finds the "Id" column because DataTable falls back to a case-insensitive
-                // column match.
-                if (method == null || method(row["ID"].ToString()))
+                if (method == null || method(row["Id"].ToString()))
                 {
                     // Name comes before Id, for example Name "Fees" with Id "1f2e" gives
                     // "Fees(1f2e)".
-                    list.Add(string.Format("{1}({0})", row["ID"].ToString(), row["Name"].ToString()));
+                    list.Add(string.Format("{1}({0})", row["Id"].ToString(), row["Name"].ToString()));
                 }
             }
 

@@ -51,7 +51,7 @@ namespace Osprey.Tests
                 Control = Ui.Find<WizardControl>(Form, "ReportWizardControl");
                 Control.NextButton.PerformClick();
                 Ui.Pump();
-                Tree = Ui.Find<TreeView>(Form, "tvAvailableItmes");
+                Tree = Ui.Find<TreeView>(Form, "tvAvailableItems");
                 Selected = Ui.Find<ListView>(Form, "lvSelectedItems");
                 Add = Ui.Find<SimpleButton>(Form, "btnAddItem");
                 Remove = Ui.Find<SimpleButton>(Form, "btnRemoveItem");

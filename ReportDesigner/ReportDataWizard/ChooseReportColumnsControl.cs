@@ -45,14 +45,14 @@ namespace ReportDesigner.ReportDataWizard
         {
             get
             {
-                string[] selectedRows = new string[lvSelectedColumns.Items.Count];
+                string[] selectedColumns = new string[lvSelectedColumns.Items.Count];
 
                 for (int i = 0; i < lvSelectedColumns.Items.Count; i++)
                 {
-                    selectedRows[i] = lvSelectedColumns.Items[i].Text;
+                    selectedColumns[i] = lvSelectedColumns.Items[i].Text;
                 }
 
-                return selectedRows;
+                return selectedColumns;
             }
         }
 
@@ -74,14 +74,14 @@ namespace ReportDesigner.ReportDataWizard
             // only the buttons are refreshed.
             if (!string.IsNullOrEmpty(_entity))
             {
-                foreach (string entityName in WSProxySingleton.GetInstance().GetDataTableColumns(_entity))
+                foreach (string columnName in WSProxySingleton.GetInstance().GetDataTableColumns(_entity))
                 {
                     // Names already found in either list are skipped, so calling LoadData again
                     // does not add duplicates or pull selected columns back into the available
                     // list.
-                    if (lvSelectedColumns.FindItemWithText(entityName) == null && lvAvailableColumns.FindItemWithText(entityName) == null)
+                    if (lvSelectedColumns.FindItemWithText(columnName) == null && lvAvailableColumns.FindItemWithText(columnName) == null)
                     {
-                        ListViewItem item = new ListViewItem(entityName);
+                        ListViewItem item = new ListViewItem(columnName);
                         lvAvailableColumns.Items.Add(item);
                     }
                 }

@@ -40,7 +40,7 @@ namespace ReportDesigner.ReportDataWizard
       this.label1 = new DevExpress.XtraEditors.LabelControl();
       this.lvSelectedItems = new System.Windows.Forms.ListView();
       this.ColumnHeader3 = ((System.Windows.Forms.ColumnHeader)(new System.Windows.Forms.ColumnHeader()));
-      this.tvAvailableItmes = new System.Windows.Forms.TreeView();
+      this.tvAvailableItems = new System.Windows.Forms.TreeView();
       this.contextMenuTree = new System.Windows.Forms.ContextMenuStrip(this.components);
       this.ctxMenuFilter = new System.Windows.Forms.ToolStripMenuItem();
       this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
@@ -109,10 +109,10 @@ namespace ReportDesigner.ReportDataWizard
       this.ColumnHeader3.Text = "";
       this.ColumnHeader3.Width = 200;
       // 
-      // tvAvailableItmes
+      // tvAvailableItems
       // 
-      this.tvAvailableItmes.Location = new System.Drawing.Point(10, 22);
-      this.tvAvailableItmes.Name = "tvAvailableItmes";
+      this.tvAvailableItems.Location = new System.Drawing.Point(10, 22);
+      this.tvAvailableItems.Name = "tvAvailableItems";
       treeNode1.Name = "Tables";
       treeNode1.Tag = "";
       treeNode1.Text = "Tables";
@@ -122,15 +122,15 @@ namespace ReportDesigner.ReportDataWizard
       treeNode3.Name = "StoredProcedures";
       treeNode3.Tag = "";
       treeNode3.Text = "Stored Procedures";
-      this.tvAvailableItmes.Nodes.AddRange(new System.Windows.Forms.TreeNode[] {
+      this.tvAvailableItems.Nodes.AddRange(new System.Windows.Forms.TreeNode[] {
             treeNode1,
             treeNode2,
             treeNode3});
-      this.tvAvailableItmes.Size = new System.Drawing.Size(205, 251);
-      this.tvAvailableItmes.TabIndex = 6;
-      this.tvAvailableItmes.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.tvAvailableItmes_AfterSelect);
-      this.tvAvailableItmes.NodeMouseClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this.tvAvailableItmes_NodeMouseClick);
-      this.tvAvailableItmes.NodeMouseDoubleClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this.tvAvailableItmes_NodeMouseDoubleClick);
+      this.tvAvailableItems.Size = new System.Drawing.Size(205, 251);
+      this.tvAvailableItems.TabIndex = 6;
+      this.tvAvailableItems.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.tvAvailableItems_AfterSelect);
+      this.tvAvailableItems.NodeMouseClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this.tvAvailableItems_NodeMouseClick);
+      this.tvAvailableItems.NodeMouseDoubleClick += new System.Windows.Forms.TreeNodeMouseClickEventHandler(this.tvAvailableItems_NodeMouseDoubleClick);
       // 
       // contextMenuTree
       // 
@@ -170,7 +170,7 @@ namespace ReportDesigner.ReportDataWizard
       this.Controls.Add(this.label2);
       this.Controls.Add(this.btnRemoveItem);
       this.Controls.Add(this.label1);
-      this.Controls.Add(this.tvAvailableItmes);
+      this.Controls.Add(this.tvAvailableItems);
       this.Controls.Add(this.lvSelectedItems);
       this.Name = "DatabaseObjectSelectionControl";
       this.Padding = new System.Windows.Forms.Padding(3);

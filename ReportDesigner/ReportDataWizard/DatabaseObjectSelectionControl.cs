@@ -14,7 +14,7 @@ namespace ReportDesigner.ReportDataWizard
 				private LabelControl label2;
 				private LabelControl label1;
 				private ListView lvSelectedItems;
-				private TreeView tvAvailableItmes;
+				private TreeView tvAvailableItems;
 				private ColumnHeader ColumnHeader3;
 
 				private List<string> _tableList;
@@ -52,26 +52,26 @@ namespace ReportDesigner.ReportDataWizard
 					 _treeFilteredMode[DatabaseObjectType.View] = false;
 					 _treeFilteredMode[DatabaseObjectType.StoredProcedure] = false;
 
-					 this.tvAvailableItmes.Nodes["Tables"].Tag = DatabaseObjectType.Table;
-					 this.tvAvailableItmes.Nodes["Views"].Tag = DatabaseObjectType.View;
-					 this.tvAvailableItmes.Nodes["StoredProcedures"].Tag = DatabaseObjectType.StoredProcedure;
+					 this.tvAvailableItems.Nodes["Tables"].Tag = DatabaseObjectType.Table;
+					 this.tvAvailableItems.Nodes["Views"].Tag = DatabaseObjectType.View;
+					 this.tvAvailableItems.Nodes["StoredProcedures"].Tag = DatabaseObjectType.StoredProcedure;
 
-					 this.tvAvailableItmes.Nodes["Tables"].ContextMenuStrip = contextMenuTree;
-					 this.tvAvailableItmes.Nodes["Views"].ContextMenuStrip = contextMenuTree;
-					 this.tvAvailableItmes.Nodes["StoredProcedures"].ContextMenuStrip = contextMenuTree;
+					 this.tvAvailableItems.Nodes["Tables"].ContextMenuStrip = contextMenuTree;
+					 this.tvAvailableItems.Nodes["Views"].ContextMenuStrip = contextMenuTree;
+					 this.tvAvailableItems.Nodes["StoredProcedures"].ContextMenuStrip = contextMenuTree;
 				}
 
 				private void btnAddItem_Click(object sender, EventArgs e)
 				{
 					 // The add and remove buttons, double-clicks and context menu all funnel
-					 // through AddColumn/RemoveColumn so the single-selection rule and button
+					 // through AddItem/RemoveItem so the single-selection rule and button
 					 // states stay in one place.
-					 AddColumn();
+					 AddItem();
 				}
 
-				private void AddColumn()
+				private void AddItem()
 				{
-					 TreeNode treeNode = tvAvailableItmes.SelectedNode;
+					 TreeNode treeNode = tvAvailableItems.SelectedNode;
 					 // Category roots are excluded by Name, not Tag, because they carry a
 					 // DatabaseObjectType tag just like leaves. Moving the node out of the tree
 					 // keeps an object from being picked twice, and only one object is taken,
@@ -88,7 +88,7 @@ namespace ReportDesigner.ReportDataWizard
 					 EnableButtons();
 				}
 
-				private void RemoveColumn()
+				private void RemoveItem()
 				{
 					 if (lvSelectedItems.SelectedItems.Count > 0)
 					 {
@@ -101,13 +101,13 @@ namespace ReportDesigner.ReportDataWizard
 								 switch ((DatabaseObjectType)Enum.Parse(typeof(DatabaseObjectType), selectedItem.Tag.ToString(), true))
 								 {
 										case DatabaseObjectType.Table:
-											 this.tvAvailableItmes.Nodes["Tables"].Nodes.Add(nodeToReturn);
+											 this.tvAvailableItems.Nodes["Tables"].Nodes.Add(nodeToReturn);
 											 break;
 										case DatabaseObjectType.View:
-											 this.tvAvailableItmes.Nodes["Views"].Nodes.Add(nodeToReturn);
+											 this.tvAvailableItems.Nodes["Views"].Nodes.Add(nodeToReturn);
 											 break;
 										case DatabaseObjectType.StoredProcedure:
-											 this.tvAvailableItmes.Nodes["StoredProcedures"].Nodes.Add(nodeToReturn);
+											 this.tvAvailableItems.Nodes["StoredProcedures"].Nodes.Add(nodeToReturn);
 											 break;
 								 }
 								 // The returned node is appended at the end of its category, so it
@@ -122,7 +122,7 @@ namespace ReportDesigner.ReportDataWizard
 
 				private void btnRemoveItem_Click(object sender, EventArgs e)
 				{
-					 RemoveColumn();
+					 RemoveItem();
 				}
 
 				public bool ValidateDataOnCommit()
@@ -174,7 +174,7 @@ namespace ReportDesigner.ReportDataWizard
 							case DatabaseObjectType.StoredProcedure: parentNode = "StoredProcedures"; break;
 					 }
 					 //clear all existing items
-					 this.tvAvailableItmes.Nodes[parentNode].Nodes.Clear();
+					 this.tvAvailableItems.Nodes[parentNode].Nodes.Clear();
 
 					 foreach(string item in itemList)
 					 {
@@ -182,7 +182,7 @@ namespace ReportDesigner.ReportDataWizard
 							 if (lvSelectedItems.Items.Count > 0 && EntityName == item && EntityType == objectType) continue;
 							 newNode = new TreeNode(item);
 							 newNode.Tag = objectType;
-							 this.tvAvailableItmes.Nodes[parentNode].Nodes.Add(newNode);
+							 this.tvAvailableItems.Nodes[parentNode].Nodes.Add(newNode);
 					 }
 				}
 
@@ -288,9 +288,9 @@ namespace ReportDesigner.ReportDataWizard
 					 // Add is disabled once one item is selected, which is what keeps the
 					 // selection to exactly one object; EntityName and EntityType read index 0 and
 					 // rely on it.
-					 this.btnAddItem.Enabled = ((tvAvailableItmes.Nodes["Tables"].GetNodeCount(true) > 0 ||
-																		 tvAvailableItmes.Nodes["StoredProcedures"].GetNodeCount(true) > 0 ||
-																		 tvAvailableItmes.Nodes["Views"].GetNodeCount(true) > 0) && 
+					 this.btnAddItem.Enabled = ((tvAvailableItems.Nodes["Tables"].GetNodeCount(true) > 0 ||
+																		 tvAvailableItems.Nodes["StoredProcedures"].GetNodeCount(true) > 0 ||
+																		 tvAvailableItems.Nodes["Views"].GetNodeCount(true) > 0) && 
 																		 lvSelectedItems.Items.Count < 1);
 
 					 this.btnRemoveItem.Enabled = lvSelectedItems.SelectedItems.Count > 0;
@@ -301,7 +301,7 @@ namespace ReportDesigner.ReportDataWizard
 						EnableButtons();
 				}
 
-				private void tvAvailableItmes_AfterSelect(object sender, TreeViewEventArgs e)
+				private void tvAvailableItems_AfterSelect(object sender, TreeViewEventArgs e)
 				{
 						 EnableButtons();
 				}
@@ -313,7 +313,7 @@ namespace ReportDesigner.ReportDataWizard
 
 				private void ctxMenuFilter_Click(object sender, EventArgs e)
 				{
-					 TreeNode selectedNode = this.tvAvailableItmes.SelectedNode;
+					 TreeNode selectedNode = this.tvAvailableItems.SelectedNode;
 
 					 if (selectedNode != null)
 					 {
@@ -336,7 +336,7 @@ namespace ReportDesigner.ReportDataWizard
 
 				private void ctxMenuClearFilter_Click(object sender, EventArgs e)
 				{
-					 TreeNode selectedNode = this.tvAvailableItmes.SelectedNode;
+					 TreeNode selectedNode = this.tvAvailableItems.SelectedNode;
 
 					 if (selectedNode != null)
 					 {
@@ -347,14 +347,14 @@ namespace ReportDesigner.ReportDataWizard
 					 }
 				}
 
-				private void tvAvailableItmes_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
+				private void tvAvailableItems_NodeMouseClick(object sender, TreeNodeMouseClickEventArgs e)
 				{
 					 if (e.Button == MouseButtons.Right)
 					 {
 							// Right-click does not select by default, so the clicked node is
 							// selected here so the menu handlers act on the category that was
 							// clicked.
-							this.tvAvailableItmes.SelectedNode = e.Node;
+							this.tvAvailableItems.SelectedNode = e.Node;
 							DatabaseObjectType nodeType = (DatabaseObjectType)Enum.Parse(typeof(DatabaseObjectType), e.Node.Tag.ToString());
 							// Each category tracks its own filtered state, e.g. Tables filtered
 							// and Views not shows Clear Filter enabled only on Tables.
@@ -364,12 +364,12 @@ namespace ReportDesigner.ReportDataWizard
 
 				private void lvSelectedItems_DoubleClick(object sender, EventArgs e)
 				{
-					 RemoveColumn();
+					 RemoveItem();
 				}
 
-				private void tvAvailableItmes_NodeMouseDoubleClick(object sender, TreeNodeMouseClickEventArgs e)
+				private void tvAvailableItems_NodeMouseDoubleClick(object sender, TreeNodeMouseClickEventArgs e)
 				{
-					 AddColumn();
+					 AddItem();
 				}
 		}
 }
