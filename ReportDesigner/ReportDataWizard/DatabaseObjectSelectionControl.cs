@@ -98,7 +98,7 @@ namespace ReportDesigner.ReportDataWizard
 								 TreeNode nodeToReturn = new TreeNode(selectedItem.Text);
 								 nodeToReturn.Tag = selectedItem.Tag;
 								 //identify which node container needs to be re-added
-								 switch ((DatabaseObjectType)Enum.Parse(typeof(DatabaseObjectType), selectedItem.Tag.ToString(), true))
+								 switch ((DatabaseObjectType)selectedItem.Tag)
 								 {
 										case DatabaseObjectType.Table:
 											 this.tvAvailableItems.Nodes["Tables"].Nodes.Add(nodeToReturn);
@@ -323,7 +323,7 @@ namespace ReportDesigner.ReportDataWizard
 								 // The selected node may be a category root or a leaf; both carry
 								 // the category's type in Tag, so either filters the whole
 								 // category.
-								 DatabaseObjectType nodeType = (DatabaseObjectType)Enum.Parse(typeof(DatabaseObjectType), selectedNode.Tag.ToString());
+								 DatabaseObjectType nodeType = (DatabaseObjectType)selectedNode.Tag;
 								 FilterTreeNode(nodeType, filterForm.Operator, filterForm.FilterValue);
 								 _treeFilteredMode[nodeType] = true;
 								 // The clear-filter item is shared by all categories;
@@ -340,7 +340,7 @@ namespace ReportDesigner.ReportDataWizard
 
 					 if (selectedNode != null)
 					 {
-							DatabaseObjectType nodeType = (DatabaseObjectType)Enum.Parse(typeof(DatabaseObjectType), selectedNode.Tag.ToString());
+							DatabaseObjectType nodeType = (DatabaseObjectType)selectedNode.Tag;
 							ClearFilterTreeNode(nodeType);
 							_treeFilteredMode[nodeType] = false;
 							ctxMenuClearFilter.Enabled = false;
@@ -355,7 +355,7 @@ namespace ReportDesigner.ReportDataWizard
 							// selected here so the menu handlers act on the category that was
 							// clicked.
 							this.tvAvailableItems.SelectedNode = e.Node;
-							DatabaseObjectType nodeType = (DatabaseObjectType)Enum.Parse(typeof(DatabaseObjectType), e.Node.Tag.ToString());
+							DatabaseObjectType nodeType = (DatabaseObjectType)e.Node.Tag;
 							// Each category tracks its own filtered state, e.g. Tables filtered
 							// and Views not shows Clear Filter enabled only on Tables.
 							ctxMenuClearFilter.Enabled = _treeFilteredMode[nodeType];
