@@ -218,12 +218,10 @@ namespace Prirerio.Osprey.Common
                     // Use the maximum compression level
                     zipOutStream.SetLevel(9);
 
-                    byte[] buffer = new byte[4096];
-
                     // Add the file(s) in the Zip file
                     for (int i = 0; i < docs.Length; i++)
                     {
-                        string fileName = filenames[i].ToString();
+                        string fileName = filenames[i];
 
                         // Proper name
                         ZipEntry entry = new ZipEntry(fileName);
@@ -256,7 +254,6 @@ namespace Prirerio.Osprey.Common
 
         public static void ZipMultipleFilesFromDir(List<string> Path, string outPathAndZipFile)
         {
-            String outPathname = outPathAndZipFile;
             FileStream fsOut;
             byte[] buffer;
 
@@ -268,7 +265,7 @@ namespace Prirerio.Osprey.Common
             {
                 int index = System.IO.Directory.GetParent(Path[0]).ToString().Length;
                 index++;
-                using (ZipOutputStream zipStream = new ZipOutputStream(File.Create(outPathname)))
+                using (ZipOutputStream zipStream = new ZipOutputStream(File.Create(outPathAndZipFile)))
                 {
                     zipStream.SetLevel(9);
 

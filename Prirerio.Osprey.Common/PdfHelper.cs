@@ -33,7 +33,7 @@ namespace Prirerio.Osprey.Common
                 else
                 {
                     Pdf pdf = new Pdf();
-                    Aspose.Pdf.Section section = pdf.Sections.Add();
+                    pdf.Sections.Add();
                     pdf.Save(fs);
                 }
 

@@ -124,10 +124,10 @@ namespace Prirerio.Osprey.Common
 		/// The lookups below rely on the table names that GetTableColumns and GetTablePrimaryKey
 		/// give their results: tableName + "Columns" and tableName + "PrimaryKeys".
 		/// </summary>
-		public static DataSet GetFullTableDefiniton( string tableName, bool isOspreyDb, string connSting )
+		public static DataSet GetFullTableDefiniton( string tableName, bool isOspreyDb, string connString )
 		{
-			DataSet ds = GetTableColumns( tableName, connSting );
-			DataSet ds2 = GetTablePrimaryKey( tableName, connSting );
+			DataSet ds = GetTableColumns( tableName, connString );
+			DataSet ds2 = GetTablePrimaryKey( tableName, connString );
 
 			ds.Merge ( ds2 );
 
@@ -139,7 +139,7 @@ namespace Prirerio.Osprey.Common
 			DataSet ds3;
 			if ( isOspreyDb )
 			{
-				ds3  = GetFieldDescriptions( tableName, connSting );
+				ds3  = GetFieldDescriptions( tableName, connString );
 				ds.Merge ( ds3 );
 				// create relation from Column name -> FieldDescription
 				ds.Relations.Add("fldRelation", ds.Tables[tableName + "Columns"].Columns["COLUMN_NAME"], 
@@ -252,8 +252,8 @@ namespace Prirerio.Osprey.Common
 			cmd.CommandType = CommandType.StoredProcedure;
 			cmd.Parameters.Add("@RETURN_VALUE", SqlDbType.Int);
 			cmd.Parameters["@RETURN_VALUE"].Size = 4;
-			cmd.Parameters["@RETURN_VALUE"].Precision = ((System.Byte)(10));
-			cmd.Parameters["@RETURN_VALUE"].Scale = ((System.Byte)(0));
+			cmd.Parameters["@RETURN_VALUE"].Precision = 10;
+			cmd.Parameters["@RETURN_VALUE"].Scale = 0;
 			cmd.Parameters["@RETURN_VALUE"].Direction = ParameterDirection.ReturnValue;
 			cmd.Parameters.Add("@strTable", SqlDbType.VarChar);
 			cmd.Parameters["@strTable"].Size = 30;

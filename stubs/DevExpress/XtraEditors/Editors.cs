@@ -73,7 +73,7 @@ namespace DevExpress.XtraEditors
             Appearance = new AppearanceObject(this);
         }
 
-        public new AppearanceObject Appearance { get; private set; }
+        public AppearanceObject Appearance { get; private set; }
     }
 
     public class TextEdit : TextBox
