@@ -229,7 +229,7 @@ namespace Osprey.Tests
                 Assert.Equal(ClientListId, storage.GetNewUrl());
 
                 ReportStorageExtension.RegisterExtensionGlobal(storage);
-                ReportDesignerForm designer = new ReportDesignerForm(clientList, "Report{0}");
+                ReportDesignerForm designer = new ReportDesignerForm(clientList, Constants.NewReportPatternName);
                 designer.AddSubreportItem.PerformClick();
                 string[] sources = designer.SubreportSources.Items.Cast<string>().ToArray();
                 Assert.Contains("Quarterly fees(" + url + ")", sources);
@@ -299,10 +299,10 @@ namespace Osprey.Tests
         {
             Ui.Run(() =>
             {
-                ReportDesignExtension.RegisterExtension(new LookupReportExtension(), "LookupReportExtension");
+                ReportDesignExtension.RegisterExtension(new LookupReportExtension(), Program.LookupExtensionName);
                 XReportOsprey report = new XReportOsprey(true);
-                ReportDesignExtension.AssociateReportWithExtension(report, "LookupReportExtension");
-                ReportDesignerForm designer = new ReportDesignerForm(report, "Report{0}");
+                ReportDesignExtension.AssociateReportWithExtension(report, Program.LookupExtensionName);
+                ReportDesignerForm designer = new ReportDesignerForm(report, Constants.NewReportPatternName);
                 designer.Show();
                 string[] types = designer.ParameterType.Items.Cast<KeyValuePair<Type, string>>().Select(pair => pair.Value).ToArray();
                 Assert.Equal(new[] { "String", "Date", "Number (Integer)", "Number (Floating-point)", "Number (Decimal)", "Boolean",
